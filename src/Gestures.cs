@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class Gestures : MonoBehaviour {
+	public AnimationClip[] animations;
+	private Animator animator;
+	private int lastAnimation = -1;
+	private float timer = 5f;
+
+	private void Awake()
+	{
+		animator = GetComponent<Animator>();
+		// Integer Random.Range gives whole seconds from 5 to 19.
+		timer = Random.Range(5, 20);
+	}
+
+	private void Update()
+	{
+		timer -= Time.deltaTime;
+
+		if(timer < 0f)
+		{
+			timer = Random.Range(5, 20);
+			RandomGestures();
+		}
+	}
+
+	private void RandomGestures()
+	{
+		if(animations != null)
+		{
+			int k_animLength = animations.Length;
+			int k_randomValue = Random.Range(0, k_animLength);
+
+			// A repeat of the last gesture is bumped to the next one, and the modulo wraps it
+			// around. For example, with 3 clips, a last of 2 and a roll of 2: 3 % 3 = 0.
+			if(k_randomValue == lastAnimation)
+			{
+				k_randomValue ++;
+			}
+
+			lastAnimation = k_randomValue % k_animLength;
+			animator.CrossFade(animations[k_randomValue % k_animLength].name, 0.25f);
+		}
+	}
+}
