@@ -109,6 +109,11 @@ public class WalkSystem : MonoBehaviour
 			alphaIn += Time.deltaTime / (this.updateTime * 0.8f);
 			yield return null;
 		}
+		if (source)
+		{
+			source.position = pos;
+			source.rotation = rot;
+		}
 		// Footsteps sound here only while carrying; otherwise PlayFeetSoundExt plays them, so each
 		// step is heard once.
 		if (this.alpha > 0.5f)
