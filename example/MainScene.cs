@@ -119,8 +119,8 @@ public static class MainScene
         porter.AddComponent<Rigidbody>();
         Box(porter, new Vector3(0.8f, 2, 0.8f), false);
         PlayerMotion motion = porter.AddComponent<PlayerMotion>();
-        motion.motionSpeed = 1.5f;
-        motion.loadInfluence = 0.3f;
+        motion.motionSpeed = 1.2f;
+        motion.loadInfluence = 0.5f;
         motion.loadVariation = 0.5f;
         motion.load = Make("Load", porter.transform, 0, 1.2f, 0.6f).transform;
         motion.camTarget = Make("CamTarget", porter.transform, 0, 2, -3).transform;

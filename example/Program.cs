@@ -64,4 +64,4 @@ static void Show()
     Console.WriteLine($"villager gesture: {MainScene.villager.state ?? "none"}");
 }
 
-static float Heading(Transform t) => (float)((Math.Atan2(t.forward.x, t.forward.z) * 180 / Math.PI + 360) % 360);
+static double Heading(Transform t) => (Math.Round(Math.Atan2(t.forward.x, t.forward.z) * 180 / Math.PI) + 360) % 360;
