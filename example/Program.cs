@@ -43,7 +43,7 @@ static void Show()
     Console.WriteLine($"HUD score: {score.scoreText.text}; minus popup: \"{score.minusText.text}\" alpha {score.minusText.GetComponent<CanvasGroup>().alpha:0.00}");
     Console.WriteLine($"score menu: Score \"{game.scoreText.text}\" BestScore \"{game.bestScoreText.text}\"");
     PlayerMotion porter = PlayerMotion.instance;
-    Console.WriteLine($"porter: at {porter.transform.position} heading {Heading(porter.transform):0}; carrying: {(porter.carrying ? "yes" : "no")}");
+    Console.WriteLine($"porter: at {porter.transform.position} heading {Heading(porter.transform):0}; carrying: {(porter.carrying ? MainScene.loads[Array.FindIndex(MainScene.pickups, p => p.objectToPick == null && !p.placeToActive.isPlaced)].name : "nothing")}");
     foreach (Transform load in MainScene.loads)
         Console.WriteLine($"{load.name} at {load.position}");
     foreach (TakePlace spot in MainScene.pickups.Concat(new[] { game.china, game.greek, game.column }))

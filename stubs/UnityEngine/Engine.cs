@@ -73,7 +73,7 @@ namespace UnityEngine
             {
                 if (!coroutines.Contains(c) || c.frame == Time.frameCount || Time.now < c.wakeAt - 1e-6)
                     continue;
-                if (c.owner.gameObject.activeInHierarchy && c.owner)
+                if (c.owner && c.owner.gameObject.activeInHierarchy)
                     Resume(c);
                 else
                     coroutines.Remove(c);
@@ -98,8 +98,9 @@ namespace UnityEngine
             doomed.Clear();
             if (sceneToLoad != null)
             {
-                Load(sceneToLoad);
+                string scene = sceneToLoad;
                 sceneToLoad = null;
+                Load(scene);
             }
         }
 
