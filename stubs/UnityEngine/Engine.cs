@@ -121,8 +121,8 @@ namespace UnityEngine
             touching.Clear();
             Application.loadedLevelName = scene;
             SceneManager.scenes[scene]();
-            foreach (GameObject g in objects.ToList())
-                Awake(g);
+            foreach (GameObject root in objects.Where(g => g.transform.parent is null).ToList())
+                Awake(root);
         }
 
         static void Remove(GameObject g)
@@ -201,7 +201,7 @@ namespace UnityEngine
         /// </summary>
         static void Physics()
         {
-            Object.FindObjectsOfType<Rigidbody>().ToList().ForEach(body => body.Step());
+            Array.ForEach(Object.FindObjectsOfType<Rigidbody>(), body => body.Step());
             Collider[] colliders = Object.FindObjectsOfType<Collider>();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
