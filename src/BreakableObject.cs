@@ -11,6 +11,7 @@ public class BreakableObject : MonoBehaviour {
 	public bool randomizeRotation;
 	public bool randomizeScale;
     private int selectedMatIndex;
+    private bool broken;
 
     private void SetMat(Renderer renderer, int index, Material matToSet)
 	{
@@ -49,9 +50,11 @@ public class BreakableObject : MonoBehaviour {
 
 	private void OnCollisionEnter(Collision collision)
 	{
-		// Only impacts with a relative speed above breakSpeed (2 by default) break the object.
-		if(collision.relativeVelocity.magnitude > breakSpeed)
+		// Only impacts with a relative speed above breakSpeed (2 by default) break the object, and
+		// only once, as the destroy waits for the end of the frame.
+		if(!broken && collision.relativeVelocity.magnitude > breakSpeed)
 		{
+			broken = true;
 			Substitute(breakPrefab);
 		}
 	}

@@ -26,7 +26,7 @@ public class Gestures : MonoBehaviour {
 
 	private void RandomGestures()
 	{
-		if(animations != null)
+		if(animations != null && animations.Length > 0)
 		{
 			int k_animLength = animations.Length;
 			int k_randomValue = Random.Range(0, k_animLength);

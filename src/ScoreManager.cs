@@ -18,6 +18,7 @@ public class ScoreManager : MonoBehaviour
 	public bool blockScore;
 
 	Coroutine minusAnim;
+	Coroutine cashAnim;
 
     private void Awake()
     {
@@ -41,7 +42,9 @@ public class ScoreManager : MonoBehaviour
 		if(blockScore || !gameObject.activeSelf) return;
 
         score += value;
-        StartCoroutine(SetCashAnim( value, delay ));
+        // A new score restarts the count from the figure shown, instead of racing the last one.
+        if(cashAnim != null) StopCoroutine(cashAnim);
+        cashAnim = StartCoroutine(SetCashAnim( value, delay ));
 
 		if(value < 0)
 		{
@@ -56,7 +59,7 @@ public class ScoreManager : MonoBehaviour
         // The count runs in 15 steps, and the pause grows 1.2 times after each step, starting at
         // 0.01 s. For example, +1000 steps by about 66.7.
         int startValue = visualizedScore;
-        int endValue = startValue + value;
+        int endValue = score;
 
         yield return new WaitForSeconds(delay);
 

@@ -232,8 +232,10 @@ public class GameTests
         Assert.Contains("sound Crash", output);
         Assert.Equal("-250", ScoreManager.instance.minusText.text);
         Assert.True(ScoreManager.instance.minusText.GetComponent<CanvasGroup>().alpha > 0);
+        // A delivery while the break still counts down: the label ends on the sum.
+        ScoreManager.instance.Add(1000);
         Engine.Run(3);
-        Assert.Equal("-250", ScoreManager.instance.scoreText.text);
+        Assert.Equal("750", ScoreManager.instance.scoreText.text);
     }
 
     [Fact]
