@@ -15,9 +15,9 @@ public class BreakableObject : MonoBehaviour {
 
     private void SetMat(Renderer renderer, int index, Material matToSet)
 	{
-        Material[] k_materials = renderer.sharedMaterials;
-        k_materials[personalizationMatIndex] = matToSet;
-        GetComponent<Renderer>().sharedMaterials = k_materials;
+        Material[] materials = renderer.sharedMaterials;
+        materials[personalizationMatIndex] = matToSet;
+        GetComponent<Renderer>().sharedMaterials = materials;
 	}
 
     private void Awake()

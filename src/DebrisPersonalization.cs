@@ -10,12 +10,12 @@ public class DebrisPersonalization : MonoBehaviour
 	{
         if(breakClip != null && breakClip.Length > 0)
         {
-            AudioSource __audioSource = GetComponent<AudioSource>();
+            AudioSource audioSource = GetComponent<AudioSource>();
 
-            __audioSource.clip = breakClip[Random.Range(0, breakClip.Length)];
+            audioSource.clip = breakClip[Random.Range(0, breakClip.Length)];
             // Pitch varies by 20% either way so repeated breaks don't sound identical.
-            __audioSource.pitch = Random.Range(0.8f, 1.2f);
-            __audioSource.Play();
+            audioSource.pitch = Random.Range(0.8f, 1.2f);
+            audioSource.Play();
         }
 	}
 
@@ -27,9 +27,9 @@ public class DebrisPersonalization : MonoBehaviour
     {
         for(int i = 0; i < debrisRenderer.Length; i ++)
         {
-            Material[] k_materials = debrisRenderer[i].sharedMaterials;
-            k_materials[personalizationMatIndex] = matToSubstitute;
-            debrisRenderer[i].sharedMaterials = k_materials;
+            Material[] materials = debrisRenderer[i].sharedMaterials;
+            materials[personalizationMatIndex] = matToSubstitute;
+            debrisRenderer[i].sharedMaterials = materials;
         }
         Destroy(this);
     }

@@ -28,18 +28,18 @@ public class Gestures : MonoBehaviour {
 	{
 		if(animations != null && animations.Length > 0)
 		{
-			int k_animLength = animations.Length;
-			int k_randomValue = Random.Range(0, k_animLength);
+			int animLength = animations.Length;
+			int randomValue = Random.Range(0, animLength);
 
 			// A repeat of the last gesture is bumped to the next one, and the modulo wraps it
 			// around. For example, with 3 clips, a last of 2 and a roll of 2: 3 % 3 = 0.
-			if(k_randomValue == lastAnimation)
+			if(randomValue == lastAnimation)
 			{
-				k_randomValue ++;
+				randomValue ++;
 			}
 
-			lastAnimation = k_randomValue % k_animLength;
-			animator.CrossFade(animations[k_randomValue % k_animLength].name, 0.25f);
+			lastAnimation = randomValue % animLength;
+			animator.CrossFade(animations[randomValue % animLength].name, 0.25f);
 		}
 	}
 }

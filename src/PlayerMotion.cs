@@ -100,9 +100,9 @@ public class PlayerMotion : MonoBehaviour
             return;
 
         // Walking is also twice as fast with empty hands.
-        Vector3 __motion = (transform.right * lateralSpeed + transform.forward * forwardSpeed) * motionSpeed * (carrying ? 1 : 2);
+        Vector3 motion = (transform.right * lateralSpeed + transform.forward * forwardSpeed) * motionSpeed * (carrying ? 1 : 2);
 
-        rigidbody.MovePosition(transform.position + __motion * Time.fixedDeltaTime);
+        rigidbody.MovePosition(transform.position + motion * Time.fixedDeltaTime);
         // rotation is an accumulated angle in degrees, applied on top of the starting rotation
         // rather than added each step.
         rigidbody.MoveRotation(startRotation * Quaternion.AngleAxis(rotation, Vector3.up));
@@ -135,20 +135,20 @@ public class PlayerMotion : MonoBehaviour
 
     IEnumerator ReleaseAnimation()
     {
-        float alphaPick = 0f;
-        while (alphaPick < 1f)
+        float alphaRelease = 0f;
+        while (alphaRelease < 1f)
         {
-            alphaPick += Time.deltaTime / 0.8f;
+            alphaRelease += Time.deltaTime / 0.8f;
 
             // Clamp 0 ~ 1
-            alphaPick = Mathf.Clamp01(alphaPick);
+            alphaRelease = Mathf.Clamp01(alphaRelease);
 
             yield return null;
 
             // Coroutines resume after Update, so these writes override the load-following pose
             // that Update sets while loadedObject is still assigned.
-            loadedObject.position = Vector3.Lerp(load.position, placeToReleaseStartPos, Mathf.SmoothStep(0f, 1f, alphaPick));
-            loadedObject.rotation = Quaternion.Lerp(load.rotation, placeToReleaseStartRot, Mathf.SmoothStep(0f, 1f, alphaPick));
+            loadedObject.position = Vector3.Lerp(load.position, placeToReleaseStartPos, Mathf.SmoothStep(0f, 1f, alphaRelease));
+            loadedObject.rotation = Quaternion.Lerp(load.rotation, placeToReleaseStartRot, Mathf.SmoothStep(0f, 1f, alphaRelease));
         }
 
 		// Loaded object  
