@@ -30,7 +30,7 @@ public class WalkSystem : MonoBehaviour
 	private void Update()
 	{
 		// Blend toward the carrying pose is slower (rate 2) than the blend back out (rate 8).
-		this.alpha = Mathf.Lerp(this.alpha, PlayerMotion.instance.carrying ? 1f : 0f, (float)(PlayerMotion.instance.carrying ? 2 : 8) * Time.deltaTime);
+		this.alpha = Mathf.Lerp(this.alpha, PlayerMotion.instance.carrying ? 1f : 0f, (PlayerMotion.instance.carrying ? 2 : 8) * Time.deltaTime);
 		Vector3 velocity = (this.root.position - this.oldPosition) / Time.deltaTime;
 		this.oldPosition = this.root.position;
 		Vector3 flatVelocity = velocity;
@@ -99,8 +99,8 @@ public class WalkSystem : MonoBehaviour
 			{
 				// Lift follows a half sine, peaking 0.15 above the straight path at mid-swing and
 				// landing exactly on the target.
-				source.position = Vector3.Lerp(startPos, pos, Mathf.SmoothStep(0f, 1f, alphaIn)) + Vector3.up * Mathf.Sin(alphaIn * 3.1415927f) * 0.15f;
-				source.rotation = Quaternion.AngleAxis(20f * Mathf.Sin(alphaIn * 3.1415927f), source.right) * Quaternion.Lerp(startRot, rot, Mathf.SmoothStep(0f, 1f, alphaIn));
+				source.position = Vector3.Lerp(startPos, pos, Mathf.SmoothStep(0f, 1f, alphaIn)) + Vector3.up * Mathf.Sin(alphaIn * Mathf.PI) * 0.15f;
+				source.rotation = Quaternion.AngleAxis(20f * Mathf.Sin(alphaIn * Mathf.PI), source.right) * Quaternion.Lerp(startRot, rot, Mathf.SmoothStep(0f, 1f, alphaIn));
 			}
 			this.leaning = Mathf.Lerp(startLean, leanTarget, Mathf.SmoothStep(0f, 1f, alphaIn));
 			this.animator.SetFloat("Leaning", this.leaning * this.leanInfluence);
@@ -121,7 +121,6 @@ public class WalkSystem : MonoBehaviour
 			this.PlayFeetSound();
 		}
 		this.inFootChange = false;
-		yield break;
 	}
 
 	private float CalcDistance(Transform A, Transform B)
